@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Modules.UISystem
+{
+[System.Serializable]
+public sealed class CanvasInterfaces
+{
+    [SerializeField]
+    public List<string> Keys = new List<string>();
+    [SerializeField] private List<Modules.UISystem.CanvasInterface> Values = new List<Modules.UISystem.CanvasInterface>();
+
+    public bool ContainsKey(string key)
+    {
+        return Keys.Contains(key);
+    }
+
+    public bool ContainsValue(Modules.UISystem.CanvasInterface value)
+    {
+        return Values.Contains(value);
+    }
+
+    public Modules.UISystem.CanvasInterface GetValueByKey(string key)
+    {
+        if (Keys.Contains(key))
+        {
+            foreach (var canvasInterface in Values)
+            {
+                // Null entries are skipped. The result is null for an unknown key or when no value
+                // carries that ui_id.
+                if (canvasInterface == null || canvasInterface.ui_id != key)
+                    continue;
+                return canvasInterface;
+            }
+        }
+
+        return null;
+    }
+
+    public void Add(string key, Modules.UISystem.CanvasInterface value)
+    {
+        if (!Keys.Contains(key))
+        {
+            Keys.Add(key);
+            Values.Add(value);
+        }
+        else
+        {
+            // A duplicate key is logged and nothing is added.
+            Debug.LogError("KEY ALREADY IN DICCTIONARY");
+        }
+    }
+
+    public void SetValue(string key, Modules.UISystem.CanvasInterface value)
+    {
+        if (Keys.Contains(key))
+        {
+            int index = 0;
+            foreach (var s in Keys)
+            {
+                if (s == key)
+                    break;
+                index++;
+            }
+
+            // The key's position picks the slot, so Values must stay in step with Keys.
+            Values[index] = value;
+            if (value != null)
+            {
+                // Stamping ui_id is what lets GetValueByKey find this value.
+                Values[index].ui_id = key;
+            }
+        }
+        else
+        {
+            Debug.LogError("KEY NOT IN DICCTIONARY");
+        }
+    }
+
+    public void Remove(string key)
+    {
+        if (Keys.Contains(key))
+        {
+            foreach (var canvasInterface in Values)
+            {
+                if (canvasInterface == null || canvasInterface.ui_id != key)
+                    continue;
+                canvasInterface.ui_id = string.Empty;
+                Values.Remove(canvasInterface);
+                // Leaving the loop right after removing the item avoids iterating a list that has
+                // just changed.
+                break;
+            }
+
+            Keys.Remove(key);
+        }
+    }
+}
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace Modules.UISystem
+{
+    [Serializable]
+    public class InitializeEvent : UnityEngine.Events.UnityEvent
+    {
+
+    }	
+}
