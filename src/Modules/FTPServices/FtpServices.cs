@@ -137,6 +137,8 @@ namespace Modules.FTPServices
 	{
 		public WWW downloadConnection;
 		public Coroutine downloadJob;
+		public float progress;
+		public string status;
 
 		public Download(Coroutine job)
 		{

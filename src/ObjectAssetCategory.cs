@@ -1,0 +1,8 @@
+using UnityEngine;
+using System.Collections;
+using Parse;
+
+[ParseClassName("AssetCategory")]
+public class ObjectAssetCategory : ParseObject
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using Modules.UISystem;
+
+public class UserTopbarPanel : SubCanvasInterface
+{
+	public override void Initialize()
+	{
+	}
+}

@@ -1,0 +1,184 @@
+// Stand-in for the Parse backend: the records of every class are read from the JSON file named by
+// the environment variable PARSE_DATA_FILE at each request, as {"ClassName":[{record}, ...], ...};
+// users signed up during the run are kept in memory beside the file's "_User" records.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
+
+namespace Parse
+{
+	internal static class ParseStore
+	{
+		internal static readonly List<JsonElement> SignedUp = new List<JsonElement>();
+
+		internal static string ClassNameOf(Type type)
+		{
+			ParseClassNameAttribute name = type.GetCustomAttribute<ParseClassNameAttribute>();
+			if (name == null)
+				throw new InvalidOperationException(type.Name + " has no [ParseClassName].");
+			return name.ClassName;
+		}
+
+		internal static List<JsonElement> Records(string className)
+		{
+			string path = Environment.GetEnvironmentVariable("PARSE_DATA_FILE");
+			if (string.IsNullOrEmpty(path))
+				throw new ParseException(100, "PARSE_DATA_FILE is not set: there is no Parse data to read.");
+			List<JsonElement> records = new List<JsonElement>();
+			try
+			{
+				using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
+				{
+					JsonElement list;
+					if (document.RootElement.TryGetProperty(className, out list))
+					{
+						foreach (JsonElement record in list.EnumerateArray())
+							records.Add(record.Clone());
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				throw new ParseException(100, "Could not read the Parse data in " + path + ": " + e.Message);
+			}
+			if (className == "_User")
+			{
+				lock (SignedUp)
+				{
+					records.AddRange(SignedUp);
+				}
+			}
+			return records;
+		}
+
+		internal static string Text(JsonElement record, string key)
+		{
+			JsonElement value;
+			if (record.TryGetProperty(key, out value) && value.ValueKind == JsonValueKind.String)
+				return value.GetString();
+			return null;
+		}
+
+		internal static string NewObjectId()
+		{
+			const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+			char[] id = new char[10];
+			for (int i = 0; i < id.Length; i++)
+				id[i] = chars[Random.Shared.Next(chars.Length)];
+			return new string(id);
+		}
+
+		/// <summary>
+		/// WhereEqualTo: a missing field matches only null; an array field matches when it holds the value.
+		/// </summary>
+		internal static bool Matches(JsonElement record, string key, object wanted)
+		{
+			JsonElement value;
+			if (!record.TryGetProperty(key, out value))
+				return wanted == null;
+			if (value.ValueKind == JsonValueKind.Array)
+			{
+				foreach (JsonElement item in value.EnumerateArray())
+				{
+					if (Same(item, wanted))
+						return true;
+				}
+				return false;
+			}
+			return Same(value, wanted);
+		}
+
+		private static bool Same(JsonElement value, object wanted)
+		{
+			if (wanted == null)
+				return value.ValueKind == JsonValueKind.Null;
+			if (wanted is bool)
+				return value.ValueKind == ((bool)wanted ? JsonValueKind.True : JsonValueKind.False);
+			if (wanted is string)
+				return value.ValueKind == JsonValueKind.String && value.GetString() == (string)wanted;
+			ParseObject pointer = wanted as ParseObject;
+			if (pointer != null)
+				return value.ValueKind == JsonValueKind.Object && Text(value, "objectId") == pointer.ObjectId;
+			TypeCode code = System.Convert.GetTypeCode(wanted);
+			if (code >= TypeCode.SByte && code <= TypeCode.Decimal)
+				return value.ValueKind == JsonValueKind.Number && value.GetDouble() == System.Convert.ToDouble(wanted, CultureInfo.InvariantCulture);
+			return false;
+		}
+
+		/// <summary>
+		/// Turns a stored value (a JSON value from the file, or one set locally) into the type asked for.
+		/// </summary>
+		internal static object Convert(object value, Type type)
+		{
+			if (value is JsonElement)
+				return FromJson((JsonElement)value, type);
+			if (value == null ? !type.IsValueType : type.IsInstanceOfType(value))
+				return value;
+			if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
+				return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+			throw new InvalidCastException("Cannot read " + (value == null ? "null" : "a " + value.GetType().Name) + " as " + type.Name + ".");
+		}
+
+		private static object FromJson(JsonElement value, Type type)
+		{
+			switch (value.ValueKind)
+			{
+				case JsonValueKind.Null:
+					if (!type.IsValueType)
+						return null;
+					break;
+				case JsonValueKind.String:
+					if (type == typeof(string))
+						return value.GetString();
+					break;
+				case JsonValueKind.True:
+				case JsonValueKind.False:
+					if (type == typeof(bool))
+						return value.GetBoolean();
+					break;
+				case JsonValueKind.Number:
+					TypeCode code = Type.GetTypeCode(type);
+					if (code >= TypeCode.SByte && code <= TypeCode.Decimal)
+					{
+						long whole;
+						object number = value.TryGetInt64(out whole) ? (object)whole : value.GetDouble();
+						return System.Convert.ChangeType(number, type, CultureInfo.InvariantCulture);
+					}
+					break;
+				case JsonValueKind.Array:
+					if (type.IsGenericType && type.GetGenericArguments().Length == 1)
+					{
+						Type itemType = type.GetGenericArguments()[0];
+						IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(itemType));
+						if (type.IsInstanceOfType(list))
+						{
+							foreach (JsonElement item in value.EnumerateArray())
+								list.Add(FromJson(item, itemType));
+							return list;
+						}
+					}
+					break;
+				case JsonValueKind.Object:
+					string kind = Text(value, "__type");
+					if (kind == "File" && type.IsAssignableFrom(typeof(ParseFile)))
+						return new ParseFile(Text(value, "name"), new Uri(Text(value, "url")));
+					if ((kind == "Pointer" || kind == "Object") && typeof(ParseObject).IsAssignableFrom(type) && !type.IsAbstract)
+					{
+						string className = Text(value, "className");
+						if (type != typeof(ParseObject) && ClassNameOf(type) != className)
+							throw new InvalidCastException("A pointer to " + className + " is not a " + type.Name + ".");
+						// A pointer comes unfetched, with its objectId only; an included object comes with its fields.
+						ParseObject target = (ParseObject)Activator.CreateInstance(type);
+						target.Load(value);
+						return target;
+					}
+					break;
+			}
+			throw new InvalidCastException("Cannot read a JSON " + value.ValueKind + " as " + type.Name + ".");
+		}
+	}
+}
