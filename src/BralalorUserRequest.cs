@@ -10,8 +10,9 @@ public class RequestEvent : UnityEvent<BralalorUserRequest> { }
 
 public class BralalorUserRequest
 {
-    private const string LoginURL = "https://backend.example/v1/auth/login";
-    private const string RegisterURL = "https://backend.example/v1/auth/signup";
+    private static readonly string AuthURL = System.Environment.GetEnvironmentVariable("BRALALOR_AUTH_URL") ?? "https://backend.example/v1/auth/";
+    private static readonly string LoginURL = AuthURL + "login";
+    private static readonly string RegisterURL = AuthURL + "signup";
 
     public RequestEvent OnRequestSuccessful;
     public RequestEvent OnRequestError;

@@ -17,7 +17,7 @@ namespace Modules.FTPServices
 	public class DownloadManager : MonoBehaviour 
 	{
 		#region Constante
-		private const string FTPUrl = "ftp://203.0.113.10:21/";
+		private static readonly string FTPUrl = System.Environment.GetEnvironmentVariable("BRALALOR_FTP_URL") ?? "ftp://203.0.113.10:21/";
 		private const string FTPUser = "FTP_USER_PLACEHOLDER";
 		private const string FTPPass = "FTP_PASSWORD_PLACEHOLDER";
 

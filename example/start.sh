@@ -1,0 +1,61 @@
+#!/bin/bash
+# Starts the launcher host against the local stand-ins (Parse data file, account service and
+# file servers from stubs/servers/servers.py). Usage, from anywhere: bash example/start.sh [host args]
+# HTTP_PORT / FTP_PORT override the stand-in servers' ports (defaults 8765 / 2121).
+set -u
+
+REPO="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
+cd "$REPO" || exit 1
+HTTP_PORT="${HTTP_PORT:-8765}"
+FTP_PORT="${FTP_PORT:-2121}"
+HOST_DLL="example/bin/Release/net10.0/LauncherHost.dll"
+
+dotnet build example/Example.csproj -c Release -v q -nologo || { echo "start.sh: build failed" >&2; exit 1; }
+[ -f "$HOST_DLL" ] || { echo "start.sh: $HOST_DLL not found after build" >&2; exit 1; }
+
+WORKDIR="$(mktemp -d)"
+SERVERS_PID=""
+cleanup() {
+	if [ -n "$SERVERS_PID" ] && kill -0 "$SERVERS_PID" 2>/dev/null; then
+		kill -TERM "$SERVERS_PID" 2>/dev/null
+		for _ in $(seq 50); do kill -0 "$SERVERS_PID" 2>/dev/null || break; sleep 0.1; done
+		kill -KILL "$SERVERS_PID" 2>/dev/null
+	fi
+	rm -rf "$WORKDIR"
+}
+trap cleanup EXIT
+trap 'exit 130' INT
+trap 'exit 143' TERM
+
+# Server logs go to a file so they do not mix with the host's console.
+/usr/bin/python3 stubs/servers/servers.py "$WORKDIR" --http-port "$HTTP_PORT" --ftp-port "$FTP_PORT" \
+	>"$WORKDIR/servers.out" 2>"$WORKDIR/servers.log" </dev/null &
+SERVERS_PID=$!
+
+ready=""
+for _ in $(seq 150); do
+	if grep -qx "servers ready" "$WORKDIR/servers.out" 2>/dev/null; then ready=1; break; fi
+	kill -0 "$SERVERS_PID" 2>/dev/null || break
+	sleep 0.1
+done
+if [ -z "$ready" ]; then
+	if kill -0 "$SERVERS_PID" 2>/dev/null; then
+		echo "start.sh: stand-in servers did not become ready within 15 s; their log:" >&2
+	else
+		echo "start.sh: stand-in servers failed to start (ports $HTTP_PORT/$FTP_PORT in use?); their log:" >&2
+	fi
+	cat "$WORKDIR/servers.log" >&2
+	exit 1
+fi
+
+PARSE_DATA_FILE="$REPO/stubs/servers/parse-data.json"
+if [ "$HTTP_PORT" != 8765 ]; then
+	# The records' download and screenshot links name the HTTP port.
+	sed "s#127\.0\.0\.1:8765/#127.0.0.1:$HTTP_PORT/#g" "$PARSE_DATA_FILE" >"$WORKDIR/parse-data.json"
+	PARSE_DATA_FILE="$WORKDIR/parse-data.json"
+fi
+export PARSE_DATA_FILE
+export BRALALOR_FTP_URL="ftp://127.0.0.1:$FTP_PORT/"
+export BRALALOR_AUTH_URL="http://127.0.0.1:$HTTP_PORT/v1/auth/"
+
+dotnet "$HOST_DLL" "$@"
