@@ -20,7 +20,7 @@ public class ExecutionManager : UnityEngine.MonoBehaviour
 		{
 			if (path.Contains(exeName + ".exe"))
 			{
-				fileDownloadPath = path.Replace(path.Split('\\')[path.Split('\\').Length - 1], string.Empty);
+				fileDownloadPath = path.Replace(path.Split('\\', '/')[path.Split('\\', '/').Length - 1], string.Empty);
 			}
 		}
 

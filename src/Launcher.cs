@@ -221,10 +221,8 @@ public class Launcher : MonoBehaviour {
 				proc.StartInfo.FileName = PlayerPath;
 				string paramsLog=" -username=\""+EscapeArgument(BralalorUser.Username)+"\" -password=\""+EscapeArgument(BralalorUser.Password)+"\"";
 				string paramsResolution = " -screen-fullscreen 1 -screen-width "+Screen.currentResolution.width.ToString()+" -screen-height "+Screen.currentResolution.height.ToString();
-				// Unlike LaunchPlay, no space precedes -viewermode, so it runs into the password's
-				// closing quote.
-				proc.StartInfo.Arguments = paramsResolution+paramsLog + (directMap ? "-viewermode=\"direct\" -worldid=\"" + EscapeArgument(worldID) + "\"" : string.Empty);
-				UnityEngine.Debug.LogError(paramsResolution + (directMap ? "-viewermode=\"direct\" -worldid=\"" + worldID + "\"" : string.Empty));
+				proc.StartInfo.Arguments = paramsResolution+paramsLog + (directMap ? " -viewermode=\"direct\" -worldid=\"" + EscapeArgument(worldID) + "\"" : string.Empty);
+				UnityEngine.Debug.LogError(paramsResolution + (directMap ? " -viewermode=\"direct\" -worldid=\"" + worldID + "\"" : string.Empty));
 				proc.StartInfo.CreateNoWindow = false;
 				proc.StartInfo.UseShellExecute = false;
 				proc.StartInfo.WindowStyle = ProcessWindowStyle.Normal;

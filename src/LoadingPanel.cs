@@ -41,8 +41,7 @@ public class LoadingPanel : CanvasInterface {
 		parameters ["from"] = 0f;
 		parameters ["to"] = 1f;
 		parameters ["time"] = .2f;
-		// The key is spelled "easytype", not iTween's "easetype", so this easing may not apply.
-		parameters ["easytype"] = iTween.EaseType.easeOutBack;
+		parameters ["easetype"] = iTween.EaseType.easeOutBack;
 		// iTween calls Fade by name with each value from 0 to 1.
 		parameters ["onupdate"] = "Fade";
 		return new ITweenAnimation (iTween.ValueTo, parameters);

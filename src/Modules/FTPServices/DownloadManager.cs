@@ -186,22 +186,23 @@ namespace Modules.FTPServices
 
 							if (downloadEntry != null)
 							{
+								DownloadJob job = downloadJob;
 								PrepareHandShake( downloadEntry, (data) =>
 								{
 									try
 									{
-										File.WriteAllBytes( downloadJob.downloadDirectory + downloadJob.currentDownload.relativePath, data );
+										File.WriteAllBytes( job.downloadDirectory + job.currentDownload.relativePath, data );
 									}
 									catch (System.Exception e)
 									{
 										UnityEngine.Debug.Log( e.ToString() );
 									}
-									downloadJob.isBusy = false;
+									job.isBusy = false;
 
-									if (downloadJob.finalizedEntry != null)
+									if (job.finalizedEntry != null)
 									{
-										downloadJob.finalizedEntry();
-										downloadJob.finalizedEntry = null;
+										job.finalizedEntry();
+										job.finalizedEntry = null;
 									}
 								} );
 
@@ -210,6 +211,10 @@ namespace Modules.FTPServices
 						}
 						else
 						{
+							while (downloadJob.isBusy)
+							{
+								yield return new WaitForEndOfFrame();
+							}
 							downloadJob = null;
 							downloadJobs.Remove(currentDownloadJobKey);
 
@@ -219,7 +224,7 @@ namespace Modules.FTPServices
 							}
 							else
 							{
-								currentDownloadJobKey = null;
+								currentDownloadJobKey = String.Empty;
 							}
 							break;
 						}
