@@ -78,8 +78,10 @@ public abstract class LauncherTest
 
 	protected void Start()
 	{
-		host = new Host(TextWriter.Synchronized(output));
+		Console.SetOut(TextWriter.Synchronized(output));
+		host = new Host(Console.Out);
 		RunUntil(() => Shows("[LoginPopUp]"));
+		PlayerLoop.RunFrame();
 	}
 
 	protected void Do(params string[] commands)
