@@ -73,40 +73,12 @@ namespace Parse
 		}
 
 		/// <summary>
-		/// WhereEqualTo: a missing field matches only null; an array field matches when it holds the value.
+		/// WhereEqualTo: the record's field holds the same JSON value; a missing field matches nothing.
 		/// </summary>
 		internal static bool Matches(JsonElement record, string key, object wanted)
 		{
 			JsonElement value;
-			if (!record.TryGetProperty(key, out value))
-				return wanted == null;
-			if (value.ValueKind == JsonValueKind.Array)
-			{
-				foreach (JsonElement item in value.EnumerateArray())
-				{
-					if (Same(item, wanted))
-						return true;
-				}
-				return false;
-			}
-			return Same(value, wanted);
-		}
-
-		private static bool Same(JsonElement value, object wanted)
-		{
-			if (wanted == null)
-				return value.ValueKind == JsonValueKind.Null;
-			if (wanted is bool)
-				return value.ValueKind == ((bool)wanted ? JsonValueKind.True : JsonValueKind.False);
-			if (wanted is string)
-				return value.ValueKind == JsonValueKind.String && value.GetString() == (string)wanted;
-			ParseObject pointer = wanted as ParseObject;
-			if (pointer != null)
-				return value.ValueKind == JsonValueKind.Object && Text(value, "objectId") == pointer.ObjectId;
-			TypeCode code = System.Convert.GetTypeCode(wanted);
-			if (code >= TypeCode.SByte && code <= TypeCode.Decimal)
-				return value.ValueKind == JsonValueKind.Number && value.GetDouble() == System.Convert.ToDouble(wanted, CultureInfo.InvariantCulture);
-			return false;
+			return record.TryGetProperty(key, out value) && JsonElement.DeepEquals(value, JsonSerializer.SerializeToElement(wanted));
 		}
 
 		/// <summary>

@@ -111,8 +111,6 @@ namespace Parse
 		{
 			return Task.Run(() =>
 			{
-				if (string.IsNullOrEmpty(email))
-					throw new ParseException(204, "you must provide an email");
 				foreach (JsonElement record in ParseStore.Records("_User"))
 				{
 					if (string.Equals(ParseStore.Text(record, "email"), email, StringComparison.OrdinalIgnoreCase))

@@ -70,10 +70,5 @@ namespace SimpleJSON
 				}
 			}
 		}
-
-		public override string ToString()
-		{
-			return element.GetRawText();
-		}
 	}
 }
