@@ -36,7 +36,7 @@ public class Host
 
 	/// <summary>
 	/// Runs frames at about 30 a second, one typed command between frames, and prints the screen
-	/// whenever it changes, at most four times a second. End of input quits.
+	/// whenever it changes, at most four times a second, and before each command. End of input quits.
 	/// </summary>
 	public void Run(TextReader input)
 	{
@@ -56,6 +56,7 @@ public class Host
 			{
 				if (lines.TryTake(out string line))
 				{
+					PrintIfChanged();
 					if (line == null)
 					{
 						break;
@@ -85,10 +86,11 @@ public class Host
 		{
 			case "type":
 				string[] nameAndText = rest.Split(' ', 2);
-				InputField field = Find(nameAndText[0])?.GetComponent<InputField>();
+				GameObject typed = Reach(nameAndText[0]);
+				InputField field = typed?.GetComponent<InputField>();
 				if (field == null)
 				{
-					return NotFound(nameAndText[0]);
+					return typed == null ? 0 : NotFound(nameAndText[0]);
 				}
 				ExecuteEvents.Execute(field.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 				field.text = nameAndText.Length > 1 ? nameAndText[1] : string.Empty;
@@ -106,7 +108,7 @@ public class Host
 			case "wait":
 				return double.Parse(rest, CultureInfo.InvariantCulture);
 			case "show":
-				output.Write(Screen());
+				output.Write(lastScreen = Screen());
 				break;
 			case "ftp-download":
 				string appId = args[0], folder = args[1], destination = args[2];
@@ -134,7 +136,11 @@ public class Host
 
 	private double Send<T>(string name, ExecuteEvents.EventFunction<T> function) where T : IEventSystemHandler
 	{
-		GameObject target = Find(name);
+		GameObject target = Reach(name);
+		if (target == null)
+		{
+			return 0;
+		}
 		while (target != null && target.GetComponent<T>() == null)
 		{
 			target = target.transform.parent?.gameObject;
@@ -145,6 +151,32 @@ public class Host
 		}
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), function);
 		return 0;
+	}
+
+	/// <summary>
+	/// A visible object that the pointer reaches: none when the active backdrop covers it, that is
+	/// when its branch under the backdrop's parent is drawn before the backdrop.
+	/// </summary>
+	private GameObject Reach(string name)
+	{
+		GameObject target = Find(name);
+		if (target == null)
+		{
+			NotFound(name);
+			return null;
+		}
+		Transform backdrop = Visible(scene.transform).FirstOrDefault(o => o.name == "UI_System_bck")?.transform;
+		Transform branch = target.transform;
+		while (backdrop != null && branch != null && branch.parent != backdrop.parent)
+		{
+			branch = branch.parent;
+		}
+		if (branch != null && backdrop != null && branch.GetSiblingIndex() < backdrop.GetSiblingIndex())
+		{
+			output.WriteLine(name + " is behind the popup");
+			return null;
+		}
+		return target;
 	}
 
 	private double NotFound(string name)

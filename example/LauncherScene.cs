@@ -100,7 +100,7 @@ public static class LauncherScene
 		generic.button2 = Btn(generic.transform, "PopUpButton2", string.Empty, null);
 		generic.button2Text = generic.button2.transform.GetChild(0).GetComponent<Text>();
 
-		InstallPopUp install = Panel<InstallPopUp>(ui, canvas, "InstallPopUp", 2);
+		InstallPopUp install = Panel<InstallPopUp>(ui, canvas, "InstallPopUp", 5);
 		install.titleText = Label(install.transform, "InstallTitle", string.Empty);
 		install.TOSText = Label(install.transform, "Terms", "Terms and Conditions: the software is provided as is.");
 		install.acceptButton = Btn(install.transform, "Accept", "Accept", null);

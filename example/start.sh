@@ -48,13 +48,12 @@ if [ -z "$ready" ]; then
 	exit 1
 fi
 
-PARSE_DATA_FILE="$REPO/stubs/servers/parse-data.json"
-if [ "$HTTP_PORT" != 8765 ]; then
-	# The records' download and screenshot links name the HTTP port.
-	sed "s#127\.0\.0\.1:8765/#127.0.0.1:$HTTP_PORT/#g" "$PARSE_DATA_FILE" >"$WORKDIR/parse-data.json"
-	PARSE_DATA_FILE="$WORKDIR/parse-data.json"
-fi
-export PARSE_DATA_FILE
+# The Parse records are a copy kept under the home folder, so sign-ups last from one start to the
+# next; their download and screenshot links name this start's HTTP port.
+export PARSE_DATA_FILE="$HOME/.local/share/launcher-stand-ins/parse-data.json"
+mkdir -p "$(dirname "$PARSE_DATA_FILE")"
+[ -f "$PARSE_DATA_FILE" ] || cp stubs/servers/parse-data.json "$PARSE_DATA_FILE"
+sed -i "s#127\.0\.0\.1:[0-9]*/#127.0.0.1:$HTTP_PORT/#g" "$PARSE_DATA_FILE"
 export BRALALOR_FTP_URL="ftp://127.0.0.1:$FTP_PORT/"
 export BRALALOR_AUTH_URL="http://127.0.0.1:$HTTP_PORT/v1/auth/"
 

@@ -113,13 +113,15 @@ public class Launcher : MonoBehaviour {
 		WWWFilesServices.instance.StartDownload(appInfo.windowsDownloadLink, appInfo.ObjectId, (zipFilePath) => {
 			GenericPopUp advice = UIManager.instance.ShowUI<GenericPopUp>("GenericPopUp", true);
 			// Listeners are cleared first so a reused popup does not stack completion actions from
-			// earlier installs.
+			// earlier installs, and the listener removes itself once it has filled the popup, so a
+			// later showing of the popup keeps its own values.
 			advice.OnInitialize.RemoveAllListeners();
 			advice.OnInitialize.AddListener(()=>{
 				advice.SetValues("Finished", "The "+appInfo.AppName+" has been installed", "Ok", () =>{
 					UIManager.instance.HideUI("GenericPopUp");
 					appInfo.OnInstallationComplete.Invoke ();
 				});
+				advice.OnInitialize.RemoveAllListeners();
 			}); 
 			Directory.CreateDirectory (FileManagmentData.tokenPath + "/" + appInfo.ObjectId + "/");
 			// This token is what CheckIfDownloadWasCorrect later reads against GameVersion.

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using UnityEngine.UI;
 using Xunit;
 
@@ -26,7 +28,7 @@ public class LoginTests : LauncherTest
 	{
 		Start();
 		Do("type UserName tester", "type Password wrong", "click LogIn");
-		RunUntil(() => Shows("ErrorMessage: \"Invalid username/password.\""));
+		RunUntilSettled("ErrorMessage: \"Invalid username/password.\"");
 		Do("type Password", "click LogIn");
 		RunUntil(() => Shows("ErrorMessage: \"password is required.\""));
 	}
@@ -57,14 +59,46 @@ public class LoginTests : LauncherTest
 		Do("click Register");
 		RunUntil(() => Shows("[RegisterPopUp]"));
 		Do("type NewUserName " + name, "type Email " + name + "@example.com", "type NewPassword pw1", "type VerifyPassword pw2", "click SignUp");
-		RunUntil(() => Shows("RegisterError: \"Passwords wont match\""));
+		RunUntilSettled("RegisterError: \"Passwords wont match\"");
 		Do("type VerifyPassword pw1", "type Email not-an-email", "click SignUp");
-		RunUntil(() => Shows("RegisterError: \"Please insert a valid email in the form email@example.com\""));
+		RunUntilSettled("RegisterError: \"Please insert a valid email in the form email@example.com\"");
 		Do("type NewUserName tester", "type Email " + name + "@example.com", "click SignUp");
-		RunUntil(() => Shows("RegisterError: \"Account already exists for this username.\""));
+		RunUntilSettled("RegisterError: \"Account already exists for this username.\"");
 		Do("type NewUserName " + name, "click SignUp");
 		RunUntil(() => Shows("[MainPanel]"));
 		Assert.Equal(name, BralalorUser.Username);
+	}
+
+	[Fact]
+	public void ARegisteredAccountLogsInByItselfOnTheNextStart()
+	{
+		string home = Path.Combine(Servers.Work, "start-home");
+		Directory.CreateDirectory(Path.Combine(home, ".config"));
+		Assert.Contains("[RegisterPopUp]", RunTheStart(home, "click Register", "type NewUserName newbie", "type Email newbie@example.com",
+			"type NewPassword pw", "type VerifyPassword pw", "click SignUp", "wait 3"));
+		Assert.Contains("=== window 1237x918 ===\n[MainPanel]", RunTheStart(home, "wait 3"));
+	}
+
+	/// <summary>
+	/// bash example/start.sh with this home folder, the commands typed on its input; what it printed.
+	/// </summary>
+	private static string RunTheStart(string home, params string[] commands)
+	{
+		var start = new ProcessStartInfo("bash", "example/start.sh")
+		{
+			WorkingDirectory = Servers.Repo,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+		};
+		start.Environment["HOME"] = home;
+		start.Environment["HTTP_PORT"] = "28765";
+		start.Environment["FTP_PORT"] = "22121";
+		using Process process = Process.Start(start);
+		process.StandardInput.Write(string.Join("\n", commands) + "\n");
+		process.StandardInput.Close();
+		string printed = process.StandardOutput.ReadToEnd();
+		process.WaitForExit();
+		return printed;
 	}
 
 	[Fact]

@@ -79,7 +79,7 @@ public class MainWindowTests : LauncherTest
 	}
 
 	[Fact]
-	public void SecondDownloadWhileOneRunsShowsPleaseWaitAndThePanelFollowsTheCurrentDownload()
+	public void DownloadsOfBothAppsRunTogetherEachWithItsOwnTermsAndPopUps()
 	{
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		string data = Path.Combine(Servers.Work, "hanging-viewer.json");
@@ -93,13 +93,19 @@ public class MainWindowTests : LauncherTest
 			RunUntil(() => Shows("[InstallPopUp]"));
 			Do("click Accept");
 			RunUntil(() => Shows("DownloadDetail: \"Downloading " + Servers.Viewer));
+			InstallThroughTheTerms("CreatorButton");
+			Assert.Contains("DownloadDetail: \"Downloading " + Servers.Viewer, host.Screen());
 			Do("click ViewerButton");
-			RunUntil(() => Shows("PopUpAdvice: \"Please wait until the other download finishes before starting this one.\""));
-			Do("click PopUpButton1", "click CreatorButton");
+			RunUntil(() => Shows("PopUpTitle: \"Advice\"\n    PopUpAdvice: \"Please wait until the other download finishes before starting this one.\"\n  PopUpButton1: button\n    PopUpButton1Label: \"Accept\""));
+			Do("click PopUpButton1");
+			Directory.Delete(FileManagmentData.installPath + Servers.Creator, true);
+			Do("click CreatorButton");
 			RunUntil(() => Shows("[InstallPopUp]"));
+			Serve(listener, Path.Combine(Servers.Work, "served/http/apps/BralalorViewer.zip"));
+			RunUntil(() => Shows("PopUpAdvice: \"The Bralalor Viewer has been installed\""));
+			Assert.Contains("[InstallPopUp]", host.Screen());
 			Do("click Accept");
-			RunUntil(() => Shows("PopUpTitle: \"Finished\""));
-			RunUntil(() => Shows("DownloadDetail: \"Downloading " + Servers.Viewer));
+			RunUntil(() => File.Exists(FileManagmentData.installPath + Servers.Creator + "/BralalorDesktop.exe"));
 		}
 		finally
 		{

@@ -107,6 +107,15 @@ public abstract class LauncherTest
 		}
 	}
 
+	/// <summary>
+	/// Runs frames until the screen shows the text with no backdrop up, as a user waits for the
+	/// loader to go before the next click.
+	/// </summary>
+	protected void RunUntilSettled(string text)
+	{
+		RunUntil(() => Shows(text) && !Shows("UI_System_bck"));
+	}
+
 	protected bool Shows(string text)
 	{
 		return host.Screen().Contains(text);
@@ -121,7 +130,7 @@ public abstract class LauncherTest
 	{
 		Start();
 		Do("type UserName tester", "type Password secret", "click LogIn");
-		RunUntil(() => Shows("[MainPanel]"));
+		RunUntilSettled("[MainPanel]");
 	}
 
 	/// <summary>
@@ -142,5 +151,21 @@ public abstract class LauncherTest
 	{
 		listener.Start();
 		return "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/slow.zip";
+	}
+
+	/// <summary>
+	/// Answers the download that HangingUrl holds: the file, in full.
+	/// </summary>
+	protected static void Serve(TcpListener listener, string file)
+	{
+		using TcpClient client = listener.AcceptTcpClient();
+		NetworkStream stream = client.GetStream();
+		var request = new StreamReader(stream);
+		while (!string.IsNullOrEmpty(request.ReadLine()))
+		{
+		}
+		byte[] body = File.ReadAllBytes(file);
+		stream.Write(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n"));
+		stream.Write(body);
 	}
 }

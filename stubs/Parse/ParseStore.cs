@@ -1,6 +1,6 @@
 // Stand-in for the Parse backend: the records of every class are read from the JSON file named by
 // the environment variable PARSE_DATA_FILE at each request, as {"ClassName":[{record}, ...], ...};
-// users signed up during the run are kept in memory beside the file's "_User" records.
+// a sign-up is written into the file's "_User" records, so it lasts beyond the run.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,12 +8,16 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace Parse
 {
 	internal static class ParseStore
 	{
-		internal static readonly List<JsonElement> SignedUp = new List<JsonElement>();
+		/// <summary>
+		/// Held while a sign-up reads the records and writes its user, so two sign-ups do not overlap.
+		/// </summary>
+		internal static readonly object Writing = new object();
 
 		internal static string ClassNameOf(Type type)
 		{
@@ -23,11 +27,17 @@ namespace Parse
 			return name.ClassName;
 		}
 
-		internal static List<JsonElement> Records(string className)
+		private static string DataFile()
 		{
 			string path = Environment.GetEnvironmentVariable("PARSE_DATA_FILE");
 			if (string.IsNullOrEmpty(path))
 				throw new ParseException(100, "PARSE_DATA_FILE is not set: there is no Parse data to read.");
+			return path;
+		}
+
+		internal static List<JsonElement> Records(string className)
+		{
+			string path = DataFile();
 			List<JsonElement> records = new List<JsonElement>();
 			try
 			{
@@ -45,14 +55,20 @@ namespace Parse
 			{
 				throw new ParseException(100, "Could not read the Parse data in " + path + ": " + e.Message);
 			}
-			if (className == "_User")
-			{
-				lock (SignedUp)
-				{
-					records.AddRange(SignedUp);
-				}
-			}
 			return records;
+		}
+
+		/// <summary>
+		/// Appends a record to the class's records in the data file.
+		/// </summary>
+		internal static void Add(string className, object record)
+		{
+			string path = DataFile();
+			JsonObject data = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+			if (!(data[className] is JsonArray list))
+				data[className] = list = new JsonArray();
+			list.Add(JsonSerializer.SerializeToNode(record));
+			File.WriteAllText(path, data.ToJsonString());
 		}
 
 		internal static string Text(JsonElement record, string key)

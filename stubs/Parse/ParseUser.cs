@@ -39,7 +39,7 @@ namespace Parse
 		}
 
 		/// <summary>
-		/// The new user can log in for the rest of the run, and becomes the current user.
+		/// The new user is written into the data's "_User" records, and becomes the current user.
 		/// </summary>
 		public Task SignUpAsync()
 		{
@@ -52,7 +52,7 @@ namespace Parse
 					throw new ParseException(200, "bad or missing username");
 				if (string.IsNullOrEmpty(password))
 					throw new ParseException(201, "password is required.");
-				lock (ParseStore.SignedUp)
+				lock (ParseStore.Writing)
 				{
 					List<JsonElement> users = ParseStore.Records("_User");
 					foreach (JsonElement user in users)
@@ -71,7 +71,7 @@ namespace Parse
 					record["username"] = username;
 					record["password"] = password;
 					record["email"] = email;
-					ParseStore.SignedUp.Add(JsonSerializer.SerializeToElement(record));
+					ParseStore.Add("_User", record);
 				}
 				currentUser = this;
 			});
