@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using Modules.FTPServices;
+using Modules.UISystem;
 using Modules.WWWServices;
 using UnityEngine;
 using Xunit;
@@ -277,5 +278,46 @@ public class AppDownloadTests : ServiceTest
 		{
 			Environment.SetEnvironmentVariable("PARSE_DATA_FILE", Servers.Data);
 		}
+	}
+}
+
+public class UISystemTests : LauncherTest
+{
+	private class Panel : CanvasInterface
+	{
+		public override void Initialize()
+		{
+		}
+	}
+
+	private static Panel Make(GameObject parent)
+	{
+		GameObject gameObject = new GameObject("Panel");
+		gameObject.transform.SetParent(parent.transform, false);
+		gameObject.SetActive(false);
+		return gameObject.AddComponent<Panel>();
+	}
+
+	[Fact]
+	public void AKeyWithNoScreenIsPassedOverAndRemovingItKeepsTheScreensInStep()
+	{
+		PlayerLoop.Clear();
+		GameObject scene = new GameObject("Scene");
+		scene.SetActive(false);
+		UIManager ui = scene.AddComponent<UIManager>();
+		ui.allInterfaces = new CanvasInterfaces();
+		ui.allInterfaces.Add("Gone", null);
+		Panel first = Make(scene);
+		first.ui_id = "First";
+		ui.allInterfaces.Add("First", first);
+		ui.firstCanvasInterface = "First";
+		scene.SetActive(true);
+		PlayerLoop.RunFrame();
+		Assert.True(first.gameObject.activeSelf);
+		ui.allInterfaces.Remove("Gone");
+		Panel second = Make(scene);
+		ui.allInterfaces.SetValue("First", second);
+		Assert.False(ui.allInterfaces.ContainsValue(first));
+		Assert.Same(second, ui.allInterfaces.GetValueByKey("First"));
 	}
 }

@@ -36,8 +36,15 @@ namespace UnityEngine
 			SetParent(newParent, true);
 		}
 
+		/// <summary>
+		/// The parent it has already leaves the transform where it is among its siblings.
+		/// </summary>
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
+			if (newParent == parentTransform)
+			{
+				return;
+			}
 			Vector3 world = position;
 			if (parentTransform != null)
 			{

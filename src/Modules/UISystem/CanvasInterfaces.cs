@@ -81,18 +81,14 @@ public sealed class CanvasInterfaces
     {
         if (Keys.Contains(key))
         {
-            foreach (var canvasInterface in Values)
-            {
-                if (canvasInterface == null || canvasInterface.ui_id != key)
-                    continue;
+            // The value in the key's slot goes with the key, so Values stays in step with Keys.
+            int index = Keys.IndexOf(key);
+            var canvasInterface = Values[index];
+            if (canvasInterface != null && canvasInterface.ui_id == key)
                 canvasInterface.ui_id = string.Empty;
-                Values.Remove(canvasInterface);
-                // Leaving the loop right after removing the item avoids iterating a list that has
-                // just changed.
-                break;
-            }
+            Values.RemoveAt(index);
 
-            Keys.Remove(key);
+            Keys.RemoveAt(index);
         }
     }
 }

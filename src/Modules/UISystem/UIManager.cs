@@ -27,10 +27,12 @@ namespace Modules.UISystem
             instance = this;
 
             // Seeds every distinct layer with a null slot so later lookups by layer find a key. A
-            // screen whose layer is not registered here causes a missing-key error.
+            // key with no screen is passed over; a screen whose layer is not registered here
+            // causes a missing-key error.
             foreach (var id in allInterfaces.Keys)
             {
-                if (currentInterfaces.ContainsKey(allInterfaces.GetValueByKey(id).layer))
+                if (allInterfaces.GetValueByKey(id) == null ||
+                    currentInterfaces.ContainsKey(allInterfaces.GetValueByKey(id).layer))
                     continue;
                 currentInterfaces.Add(allInterfaces.GetValueByKey(id).layer, null);
             }
@@ -232,12 +234,14 @@ namespace Modules.UISystem
             back.rectTransform.gameObject.SetActive(true);
             // The backdrop shares the screen's parent and takes its sibling index, which pushes
             // the screen up by one so it draws on top. For example, a screen at index 3 puts the
-            // backdrop at 3 and the screen moves to 4. It is skipped when the backdrop already
-            // sits directly before the screen.
+            // backdrop at 3 and the screen moves to 4; a backdrop already before the screen takes
+            // the index just below it, as moving it down shifts the screen down by one. It is
+            // skipped when the backdrop already sits directly before the screen.
             back.rectTransform.SetParent(t.parent);
             if (t.GetSiblingIndex() - 1 != back.rectTransform.GetSiblingIndex())
 
-                back.rectTransform.SetSiblingIndex(t.GetSiblingIndex());
+                back.rectTransform.SetSiblingIndex(t.GetSiblingIndex() -
+                    (back.rectTransform.GetSiblingIndex() < t.GetSiblingIndex() ? 1 : 0));
             back.rectTransform.localPosition   = Vector3.zero;
             back.rectTransform.localScale      = Vector3.one;
             // Anchors of 0 to 1 with a zero sizeDelta stretch the backdrop over the whole parent.
