@@ -28,6 +28,7 @@ namespace Bralalor
             if (!string.IsNullOrEmpty(worldRequest.error))
             {
                 Debug.LogError("Request error: " + worldRequest.error);
+                worldRequest.Dispose();
                 yield break;
             }
             
@@ -55,9 +56,12 @@ namespace Bralalor
             yield return imageRequest;
             yield return atmoRequest;
 
-            if (!string.IsNullOrEmpty(imageRequest.error) && !string.IsNullOrEmpty(atmoRequest.error))
+            if (!string.IsNullOrEmpty(imageRequest.error) || !string.IsNullOrEmpty(atmoRequest.error))
             {
                 Debug.LogError("Request Error: " + imageRequest.error + " " + atmoRequest.error);
+                imageRequest.Dispose();
+                atmoRequest.Dispose();
+                yield break;
             }
 
             try
@@ -69,9 +73,10 @@ namespace Bralalor
                 }
                 else
                 {
-                    FileStream atmoFile = new FileStream(atmoPath, FileMode.Create, FileAccess.Write);
-                    atmoFile.Write(atmoRequest.bytes, 0, atmoRequest.bytes.Length);
-                    atmoFile.Close();
+                    using (FileStream atmoFile = new FileStream(atmoPath, FileMode.Create, FileAccess.Write))
+                    {
+                        atmoFile.Write(atmoRequest.bytes, 0, atmoRequest.bytes.Length);
+                    }
                 }
             }
             catch (IOException e)
