@@ -1,13 +1,16 @@
 #!/bin/bash
 # Starts the launcher host against the local stand-ins (Parse data file, account service and
 # file servers from stubs/servers/servers.py). Usage, from anywhere: bash example/start.sh [host args]
-# HTTP_PORT / FTP_PORT override the stand-in servers' ports (defaults 8765 / 2121).
+# HTTP_PORT / FTP_PORT override the stand-in servers' ports (defaults 8765 / 2121);
+# BRALALOR_FTP_USER / BRALALOR_FTP_PASSWORD the FTP login that the servers take and the launcher gives.
 set -u
 
 REPO="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
 cd "$REPO" || exit 1
 HTTP_PORT="${HTTP_PORT:-8765}"
 FTP_PORT="${FTP_PORT:-2121}"
+export BRALALOR_FTP_USER="${BRALALOR_FTP_USER:-FTP_USER_PLACEHOLDER}"
+export BRALALOR_FTP_PASSWORD="${BRALALOR_FTP_PASSWORD:-FTP_PASSWORD_PLACEHOLDER}"
 HOST_DLL="example/bin/Release/net10.0/LauncherHost.dll"
 
 dotnet build example/Example.csproj -c Release -v q -nologo || { echo "start.sh: build failed" >&2; exit 1; }

@@ -56,14 +56,17 @@ public class FtpTests : ServiceTest
 		return Listed(folder).All(f => File.Exists(destination + f[0]) && Md5(File.ReadAllBytes(destination + f[0])) == f[2]);
 	}
 
+	/// <summary>Runs a job until it has read its checksum list, written every file and ended.</summary>
 	private void RunJob(string appId, string folder, string destination)
 	{
+		string listed = "[log] " + string.Join(" |-| ", Listed(folder)[0]);
+		int started = output.ToString().Split(listed).Length;
 		host.Execute("ftp-download " + appId + " " + folder + "/ " + destination);
-		RunUntil(() => AllWritten(folder, destination) && !DownloadManager.IsDownloadInProgress(appId));
+		RunUntil(() => output.ToString().Split(listed).Length > started && AllWritten(folder, destination) && !DownloadManager.IsDownloadInProgress(appId));
 	}
 
 	[Fact]
-	public void AJobOfOneFileReplacesTheChangedFileAndLeavesTheGoodOnes()
+	public void AJobOfOneFileReplacesTheChangedFileAndLeavesTheGoodOnesAndAJobOfNoneEnds()
 	{
 		string destination = Fresh("ftp-one");
 		string[][] files = Listed("Windows/Editor");
@@ -78,6 +81,7 @@ public class FtpTests : ServiceTest
 		Start();
 		RunJob("editor-one", "Windows/Editor", destination);
 		Assert.Equal(new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), File.GetLastWriteTimeUtc(good));
+		RunJob("editor-one", "Windows/Editor", destination);
 	}
 
 	[Fact]
@@ -86,6 +90,14 @@ public class FtpTests : ServiceTest
 		Start();
 		RunJob("editor-two", "Windows/Editor", Fresh("ftp-editor"));
 		RunJob("viewer-two", "Windows/Viewer", Fresh("ftp-viewer"));
+	}
+
+	[Fact]
+	public void DownloadFtpFileReturnsTheWholeFile()
+	{
+		var request = (FtpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("BRALALOR_FTP_URL") + "Windows/Editor/Data/level0.dat");
+		request.Credentials = new NetworkCredential(Environment.GetEnvironmentVariable("BRALALOR_FTP_USER"), Environment.GetEnvironmentVariable("BRALALOR_FTP_PASSWORD"));
+		Assert.Equal(File.ReadAllBytes(Served("Windows/Editor") + "Data/level0.dat"), DownloadManager.DownloadFtpFile(request));
 	}
 
 	[Fact]

@@ -30,6 +30,8 @@ public sealed class Servers : IDisposable
 		File.WriteAllText(Data, File.ReadAllText(Path.Combine(Repo, "stubs/servers/parse-data.json")).Replace("127.0.0.1:8765", "127.0.0.1:18765"));
 		Environment.SetEnvironmentVariable("PARSE_DATA_FILE", Data);
 		Environment.SetEnvironmentVariable("BRALALOR_FTP_URL", "ftp://127.0.0.1:12121/");
+		Environment.SetEnvironmentVariable("BRALALOR_FTP_USER", "tests-ftp");
+		Environment.SetEnvironmentVariable("BRALALOR_FTP_PASSWORD", "tests-ftp-secret");
 		Environment.SetEnvironmentVariable("BRALALOR_AUTH_URL", "http://127.0.0.1:18765/v1/auth/");
 		Environment.SetEnvironmentVariable("BRALALOR_PROGRAM_LOG", ProgramLog);
 		servers = Process.Start(new ProcessStartInfo("/usr/bin/python3", "stubs/servers/servers.py " + Path.Combine(Work, "served") + " --http-port 18765 --ftp-port 12121")

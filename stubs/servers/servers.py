@@ -3,7 +3,8 @@
 #   HTTP (default port 8765): GET serves WORKDIR/http (app zips, world screenshots);
 #        POST /v1/auth/login and /v1/auth/signup are the account service (users kept in memory).
 #   FTP  (default port 2121): pyftpdlib, read-only, home WORKDIR/ftp (Windows/Editor, Windows/Viewer
-#        with their chks.md5), logged in with the launcher's own FTP credential constants.
+#        with their chks.md5), logged in with the launcher's FTP credential settings
+#        (BRALALOR_FTP_USER, BRALALOR_FTP_PASSWORD).
 # Usage: python3 stubs/servers/servers.py WORKDIR [--http-port 8765] [--ftp-port 2121]
 # Prints "servers ready" on stdout once both listen; stops cleanly on SIGTERM/SIGINT.
 
@@ -34,8 +35,8 @@ HERE = os.path.dirname(os.path.abspath(__file__))
 PROGRAMS_DIR = os.path.join(HERE, "..", "programs")
 PARSE_DATA = os.path.join(HERE, "parse-data.json")
 
-FTP_USER = "FTP_USER_PLACEHOLDER"
-FTP_PASSWORD = "FTP_PASSWORD_PLACEHOLDER"
+FTP_USER = os.environ["BRALALOR_FTP_USER"]
+FTP_PASSWORD = os.environ["BRALALOR_FTP_PASSWORD"]
 
 # Files of each app folder on the FTP server: relative path -> text content.
 FTP_APPS = {
@@ -48,6 +49,7 @@ FTP_APPS = {
         "readme.txt": "Bralalor Viewer stand-in files.\n",
         "version.txt": "1.0.0\n",
         "Data/world.dat": "".join("viewer world line %04d: jumps over the lazy dog\n" % i for i in range(60)),
+        "Data/cache.log": "",
     },
 }
 

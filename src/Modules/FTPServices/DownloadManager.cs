@@ -18,8 +18,8 @@ namespace Modules.FTPServices
 	{
 		#region Constante
 		private static readonly string FTPUrl = System.Environment.GetEnvironmentVariable("BRALALOR_FTP_URL") ?? "ftp://203.0.113.10:21/";
-		private const string FTPUser = "FTP_USER_PLACEHOLDER";
-		private const string FTPPass = "FTP_PASSWORD_PLACEHOLDER";
+		private static readonly string FTPUser = System.Environment.GetEnvironmentVariable("BRALALOR_FTP_USER");
+		private static readonly string FTPPass = System.Environment.GetEnvironmentVariable("BRALALOR_FTP_PASSWORD");
 
 		private static readonly System.Net.NetworkCredential credentials = new System.Net.NetworkCredential(FTPUser, FTPPass);
 
@@ -187,11 +187,12 @@ namespace Modules.FTPServices
 							if (downloadEntry != null)
 							{
 								DownloadJob job = downloadJob;
+								DownloadEntry entry = downloadEntry;
 								PrepareHandShake( downloadEntry, (data) =>
 								{
 									try
 									{
-										File.WriteAllBytes( job.downloadDirectory + job.currentDownload.relativePath, data );
+										File.WriteAllBytes( job.downloadDirectory + entry.relativePath, data );
 									}
 									catch (System.Exception e)
 									{
@@ -199,10 +200,10 @@ namespace Modules.FTPServices
 									}
 									job.isBusy = false;
 
-									if (job.finalizedEntry != null)
+									DownloadJob.FinalizedEntry finalizedEntry = Interlocked.Exchange( ref job.finalizedEntry, null );
+									if (finalizedEntry != null)
 									{
-										job.finalizedEntry();
-										job.finalizedEntry = null;
+										finalizedEntry();
 									}
 								} );
 
@@ -262,7 +263,10 @@ namespace Modules.FTPServices
 
 			DownloadFtpFileAsync(checksumDownload, (checksumdata) =>
 			{
-				SetChecksum(System.Text.Encoding.Default.GetString(checksumdata));
+				if (checksumdata != null)
+				{
+					SetChecksum(System.Text.Encoding.Default.GetString(checksumdata));
+				}
 			});
 		}
 
@@ -327,6 +331,10 @@ namespace Modules.FTPServices
 			if (newDownloadJob.totalDownloads > 0f)
 			{
 				ChangeCurrentJob( appID );
+			}
+			else
+			{
+				downloadJobs.Remove( appID );
 			}
 
 			newDownloadJob.isBusy = false;
@@ -461,9 +469,12 @@ namespace Modules.FTPServices
 		/// <param name="request">Request.</param>
 		public static byte[] DownloadFtpFile(FtpWebRequest request)
 		{
-			BinaryReader reader = new BinaryReader( request.GetResponse().GetResponseStream() );
-
-			return reader.ReadBytes( int.MaxValue );
+			using (WebResponse response = request.GetResponse())
+			using (MemoryStream data = new MemoryStream())
+			{
+				response.GetResponseStream().CopyTo( data );
+				return data.ToArray();
+			}
 		}
 
 		/// <summary>
@@ -541,17 +552,18 @@ namespace Modules.FTPServices
 			}
 
 			DownloadEntry downloadedRequest = state.DownloadEntry;
+			FtpWebResponse response = null;
+			byte[] data = null;
 
 			try
 			{
-				FtpWebResponse response = (FtpWebResponse)downloadedRequest.request.EndGetResponse( ar );
+				response = (FtpWebResponse)downloadedRequest.request.EndGetResponse( ar );
 				Stream responseStream = response.GetResponseStream();
-				byte[] data = new byte[0];
 				if (state.Filesize > 256)
 				{
 					data = GetContentWithProgressReporting( responseStream, state.Filesize, downloadedRequest );
 				}
-				else if (state.Filesize > 0)
+				else if (state.Filesize >= 0)
 				{
 					BinaryReader reader = new BinaryReader( responseStream );
 					data = reader.ReadBytes( ( int )state.Filesize );
@@ -571,6 +583,16 @@ namespace Modules.FTPServices
 			catch (System.Exception e)
 			{
 				UnityEngine.Debug.Log( e );
+				if (response != null)
+				{
+					response.Close();
+				}
+				// A download that failed before its data was read still gets its callback, with
+				// no data, so whoever waits on it goes on.
+				if (data == null)
+				{
+					state.DataCallback( null );
+				}
 			}
 		}
 
@@ -600,6 +622,7 @@ namespace Modules.FTPServices
 				catch (System.Exception e)
 				{
 					UnityEngine.Debug.Log( downloadEntry.state.FileName + " " + e );
+					throw;
 				}
 
 				amountRead += numBytesRead;

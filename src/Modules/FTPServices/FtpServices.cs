@@ -52,7 +52,7 @@ namespace Modules.FTPServices
 		public delegate void FinalizedEntry();
 
 		public string job_id;
-		public bool isPaused;
+		public volatile bool isPaused;
 		public float totalDownloads;
 		public DownloadEntry currentDownload;
 		public FinalizedEntry finalizedEntry;
@@ -90,7 +90,7 @@ namespace Modules.FTPServices
 			// Returns 0 until GetDownloadEntryReady has set a current entry.
 			if (currentDownload == null)
 				return 0;
-			float total_downloads = (totalDownloads - (toDownload.Count + 1)) / totalDownloads;
+			float total_downloads = (totalDownloads - (toDownload.Count + handshakedConnections.Count + 1)) / totalDownloads;
 			return (total_downloads + (currentDownload.progress / totalDownloads));
 		}
 
@@ -99,7 +99,7 @@ namespace Modules.FTPServices
 			return toDownload.ToArray();
 		}
 
-		public bool isBusy = true;
+		public volatile bool isBusy = true;
 
 		public bool IsJobDone()
 		{
