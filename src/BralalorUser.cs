@@ -35,16 +35,18 @@ public class BralalorUser
         }
     }
 
+    // Kept in memory only, for the programs this start launches; a login sets it again.
+    static string password = string.Empty;
     public static string Password
     {
         get
         {
-            return PlayerPrefs.GetString("BralalorPassword");
+            return password;
         }
 
         set
         {
-            PlayerPrefs.SetString("BralalorPassword", value);
+            password = value;
         }
     }
 
@@ -75,5 +77,7 @@ public class BralalorUser
         Username = string.Empty;
         Password = string.Empty;
         Token = string.Empty;
+        // Clears the password that earlier versions kept in the prefs.
+        PlayerPrefs.SetString("BralalorPassword", string.Empty);
     }
 }

@@ -14,9 +14,9 @@ public class BralalorUserEncoding : MonoBehaviour
         if (File.Exists(folderPath))
         {
 
-            using (BinaryReader sr = new BinaryReader(File.Open(folderPath, FileMode.Open)))
+            using (StreamReader sr = new StreamReader(File.Open(folderPath, FileMode.Open)))
             {
-                userInfo = sr.ReadString();
+                userInfo = sr.ReadToEnd();
             }
         }
 

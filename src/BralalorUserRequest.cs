@@ -71,7 +71,7 @@ public class BralalorUserRequest
         else
         {
 
-            if (request.Response.DataAsText.Contains("error"))
+            if (JsonMapper.ToObject(request.Response.DataAsText).ContainsKey("error"))
             {
                 JsonData valueJson = JsonMapper.ToObject(request.Response.DataAsText);
                 Error = valueJson["error"].ToString();

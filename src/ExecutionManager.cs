@@ -18,7 +18,7 @@ public class ExecutionManager : UnityEngine.MonoBehaviour
 
 		foreach (string path in exesPaths)
 		{
-			if (path.Contains(exeName + ".exe"))
+			if (Path.GetFileName(path) == exeName + ".exe")
 			{
 				fileDownloadPath = path.Replace(path.Split('\\', '/')[path.Split('\\', '/').Length - 1], string.Empty);
 			}

@@ -83,6 +83,9 @@ public class FileManagmentData : UnityEngine.MonoBehaviour
 				else
 					md5.TransformBlock(contentBytes, 0, contentBytes.Length, contentBytes, 0);
 			}
+			// A folder with no files still gets a hash: that of no data.
+			if (files.Count == 0)
+				md5.TransformFinalBlock(new byte[0], 0, 0);
 
 			return BitConverter.ToString(md5.Hash).Replace("-", String.Empty).ToLower();
 		}

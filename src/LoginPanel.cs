@@ -46,6 +46,7 @@ public class LoginPanel : CanvasInterface
         } else {
             action (true);
         }
+        www.Dispose ();
     }
 
     public void Login ()
@@ -128,6 +129,7 @@ public class LoginPanel : CanvasInterface
         Debug.Log ("Updating rememberme");
         PlayerPrefs.SetString ("RememberMe", rememberMe.isOn.ToString ());
         PlayerPrefs.SetString ("UserText", userText.text.ToLower ());
-        PlayerPrefs.SetString ("PassText", passText.text);
+        // The password is kept only for remember me, whose next start logs in with it.
+        PlayerPrefs.SetString ("PassText", rememberMe.isOn ? passText.text : string.Empty);
     }
 }

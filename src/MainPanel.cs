@@ -152,6 +152,7 @@ public class MainPanel : CanvasInterface
 
         if (!string.IsNullOrEmpty (imageRequest.error)) {
             Debug.LogError ("Request Error: " + imageRequest.error);
+            imageRequest.Dispose ();
             yield break;
         }
 

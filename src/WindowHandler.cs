@@ -52,7 +52,7 @@ public class WindowHandler {
 
 		try
 		{
-			Process proc = new Process();
+			using Process proc = new Process();
 
 			proc.StartInfo.FileName = "osascript";
 			// Both the script path and the process name are quoted, with inner quotes escaped with
@@ -65,23 +65,24 @@ public class WindowHandler {
 
 			proc.Start();
 
-			// Standard output is read fully before WaitForExit so a full pipe cannot block the
-			// child.
+			// Both pipes are read fully before WaitForExit so a full pipe cannot block the child.
+			var proc_errors = proc.StandardError.ReadToEndAsync();
 			string proc_output = proc.StandardOutput.ReadToEnd();
 			proc.WaitForExit();
 
-			// Failure is detected only by the word "Error" in standard output; an exception is
-			// logged but still returns true.
-			if (proc_output.Contains("Error"))
+			// A failure shows as a non-zero exit code, with osascript's message on standard
+			// error, or as the word "Error" in standard output.
+			if (proc_output.Contains("Error") || proc.ExitCode != 0)
 			{
-				LogError = proc_output;
-				UnityEngine.Debug.LogError(proc_output);
+				LogError = proc_output + proc_errors.Result;
+				UnityEngine.Debug.LogError(LogError);
 				return false;
 			}
 		}
 		catch (Exception e)
 		{
 			UnityEngine.Debug.LogError(e.Message);
+			return false;
 		}
 
 		return true;

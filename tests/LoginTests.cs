@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,6 +22,7 @@ public class LoginTests : LauncherTest
 		LogIn();
 		Assert.Contains("=== window 1237x918 ===", host.Screen());
 		Assert.Equal("tester", BralalorUser.Username);
+		Assert.Equal(string.Empty, PlayerPrefs.GetString("PassText"));
 	}
 
 	[Fact]

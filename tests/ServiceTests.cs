@@ -160,7 +160,8 @@ public class AccountTests : ServiceTest
 		BralalorUser.Username = "tester";
 		BralalorUser.Password = "secret";
 		BralalorUser.Token = "abc";
-		Assert.Equal(new[] { "tester", "secret", "abc" }, new[] { "BralalorUsername", "BralalorPassword", "BralalorUserToken" }.Select(k => PlayerPrefs.GetString(k)));
+		Assert.Equal(new[] { "tester", "", "abc" }, new[] { "BralalorUsername", "BralalorPassword", "BralalorUserToken" }.Select(k => PlayerPrefs.GetString(k)));
+		Assert.Equal("secret", BralalorUser.Password);
 		BralalorUser.Reset();
 		Assert.Equal(new[] { "", "", "" }, new[] { BralalorUser.Username, BralalorUser.Password, BralalorUser.Token });
 	}
