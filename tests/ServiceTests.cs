@@ -93,6 +93,20 @@ public class FtpTests : ServiceTest
 	}
 
 	[Fact]
+	public void AJobWhoseListIsStillBeingReadWhenAnotherEndsFetchesItsWholeList()
+	{
+		string destination = Fresh("ftp-assets");
+		Directory.CreateDirectory(destination + "Assets");
+		foreach (string[] file in Listed("Windows/Assets").Take(100))
+		{
+			File.Copy(Served("Windows/Assets") + file[0], destination + file[0]);
+		}
+		Start();
+		host.Execute("ftp-download editor-first Windows/Editor/ " + Fresh("ftp-first"));
+		RunJob("assets", "Windows/Assets", destination);
+	}
+
+	[Fact]
 	public void DownloadFtpFileReturnsTheWholeFile()
 	{
 		var request = (FtpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("BRALALOR_FTP_URL") + "Windows/Editor/Data/level0.dat");

@@ -2,8 +2,8 @@
 # both on 127.0.0.1.
 #   HTTP (default port 8765): GET serves WORKDIR/http (app zips, world screenshots);
 #        POST /v1/auth/login and /v1/auth/signup are the account service (users kept in memory).
-#   FTP  (default port 2121): pyftpdlib, read-only, home WORKDIR/ftp (Windows/Editor, Windows/Viewer
-#        with their chks.md5), logged in with the launcher's FTP credential settings
+#   FTP  (default port 2121): pyftpdlib, read-only, home WORKDIR/ftp (Windows/Editor, Windows/Viewer,
+#        Windows/Assets with their chks.md5), logged in with the launcher's FTP credential settings
 #        (BRALALOR_FTP_USER, BRALALOR_FTP_PASSWORD).
 # Usage: python3 stubs/servers/servers.py WORKDIR [--http-port 8765] [--ftp-port 2121]
 # Prints "servers ready" on stdout once both listen; stops cleanly on SIGTERM/SIGINT.
@@ -51,6 +51,7 @@ FTP_APPS = {
         "Data/world.dat": "".join("viewer world line %04d: jumps over the lazy dog\n" % i for i in range(60)),
         "Data/cache.log": "",
     },
+    "Windows/Assets": {"Assets/asset%03d.txt" % i: "asset %03d\n" % i for i in range(120)},
 }
 
 

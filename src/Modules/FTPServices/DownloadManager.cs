@@ -219,9 +219,11 @@ namespace Modules.FTPServices
 							downloadJob = null;
 							downloadJobs.Remove(currentDownloadJobKey);
 
-							if (downloadJobs.Count > 0)
+							// A job whose checksum list is still being read becomes current itself once
+							// its list is read.
+							if (downloadJobs.Values.Any(j => j.isListed))
 							{
-								ChangeCurrentJob(downloadJobs.Keys.First());
+								ChangeCurrentJob(downloadJobs.First(j => j.Value.isListed).Key);
 							}
 							else
 							{
@@ -328,6 +330,7 @@ namespace Modules.FTPServices
 				yield return new WaitForEndOfFrame();
 			}
 
+			newDownloadJob.isListed = true;
 			if (newDownloadJob.totalDownloads > 0f)
 			{
 				ChangeCurrentJob( appID );

@@ -53,6 +53,8 @@ namespace Modules.FTPServices
 
 		public string job_id;
 		public volatile bool isPaused;
+		// Set once every line of the job's checksum list is read.
+		public bool isListed;
 		public float totalDownloads;
 		public DownloadEntry currentDownload;
 		public FinalizedEntry finalizedEntry;
