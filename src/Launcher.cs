@@ -26,16 +26,16 @@ public class Launcher : MonoBehaviour {
 	public const string player_id = "Uq6EUb06yy";
 
 	/// <summary>
-	/// Launch Vievewr request
+	/// Launch Viewer request
 	/// </summary>
 	public int LaunchPlay(string worldID = null) {
 		if (ObjectsParseManager.instance.allLoaded) {
 			ObjectGameInfo appInfo = ObjectsParseManager.instance.allGameInfo [player_id];
-			string GameVersion = string.Empty;		
+			string versionToken = string.Empty;		
 			// Both checks must pass: the executable must exist and the download token must match;
-			// the second also yields the version string passed on the command line.
+			// the second also yields the version token passed on the command line.
 			if (this.CheckMinimumFiles (appInfo)
-			    && WWWFilesServices.instance.CheckIfDownloadWasCorrect (appInfo.ObjectId, appInfo.GameVersion, out GameVersion)) {
+			    && WWWFilesServices.instance.CheckIfDownloadWasCorrect (appInfo.ObjectId, appInfo.GameVersion, out versionToken)) {
 				if (!WWWFilesServices.instance.IsADownloadInProgress (appInfo.ObjectId)) {
 					bool directMap = !string.IsNullOrEmpty(worldID);				
 					try {						
@@ -46,9 +46,9 @@ public class Launcher : MonoBehaviour {
 							Process proc = new Process ();	
 							proc.StartInfo.FileName = FileManagmentData.installPath+appInfo.ObjectId + appInfo.Executable;
 							string paramsLog=" -username=\""+EscapeArgument(BralalorUser.Username)+"\" -password=\""+EscapeArgument(BralalorUser.Password)+"\"";
-							// GameVersion is placed first, before the screen flags, as a bare
+							// The version token is placed first, before the screen flags, as a bare
 							// argument.
-							string paramsResolution = GameVersion+" -screen-fullscreen 1 -screen-width "+Screen.currentResolution.width.ToString()+" -screen-height "+Screen.currentResolution.height.ToString();
+							string paramsResolution = versionToken+" -screen-fullscreen 1 -screen-width "+Screen.currentResolution.width.ToString()+" -screen-height "+Screen.currentResolution.height.ToString();
 							// The leading spaces matter: each piece is appended with no separator
 							// of its own.
 							proc.StartInfo.Arguments = paramsResolution+paramsLog + (directMap ? " -viewermode=\"direct\" -worldid=\"" + EscapeArgument(worldID) + "\"" : string.Empty);
@@ -58,7 +58,7 @@ public class Launcher : MonoBehaviour {
 							proc.Start ();
 						}
 
-						StartCoroutine (BralalorVewerFocus ("BralalorViewer"));
+						StartCoroutine (FocusWhenRunning ("BralalorViewer"));
 						return 0;
 						
 					} catch (Exception e) {
@@ -148,10 +148,10 @@ public class Launcher : MonoBehaviour {
 		{
 			ObjectGameInfo appInfo = ObjectsParseManager.instance.allGameInfo [editor_id];
 			ObjectGameInfo appInfoPlayer = ObjectsParseManager.instance.allGameInfo[player_id];
-			string GameVersion = string.Empty;		
+			string versionToken = string.Empty;		
 			// Only the editor's files are checked here; the viewer's path is passed even if it is
 			// not installed.
-			if (this.CheckMinimumFiles (appInfo) && WWWFilesServices.instance.CheckIfDownloadWasCorrect (appInfo.ObjectId, appInfo.GameVersion, out GameVersion)) {
+			if (this.CheckMinimumFiles (appInfo) && WWWFilesServices.instance.CheckIfDownloadWasCorrect (appInfo.ObjectId, appInfo.GameVersion, out versionToken)) {
 				if (!WWWFilesServices.instance.IsADownloadInProgress (appInfo.ObjectId)) {
 					try {						
 						Process[] pname = Process.GetProcessesByName ("BralalorDesktop");
@@ -160,14 +160,14 @@ public class Launcher : MonoBehaviour {
 							var exePath = FileManagmentData.installPath+appInfo.ObjectId + appInfo.Executable;
 							var playerPath = FileManagmentData.installPath+appInfoPlayer.ObjectId + appInfoPlayer.Executable;
 							proc.StartInfo.FileName = exePath;
-							proc.StartInfo.Arguments = " -username=\"" + EscapeArgument(BralalorUser.Username) + "\" -password=\"" + EscapeArgument(BralalorUser.Password) + "\" "+GameVersion+" -PlayerPath=\""+playerPath+"\"";
+							proc.StartInfo.Arguments = " -username=\"" + EscapeArgument(BralalorUser.Username) + "\" -password=\"" + EscapeArgument(BralalorUser.Password) + "\" "+versionToken+" -PlayerPath=\""+playerPath+"\"";
 							proc.StartInfo.CreateNoWindow = false;
 							proc.StartInfo.UseShellExecute = false;
 							proc.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
 							proc.Start ();
 						}
 
-						StartCoroutine (BralalorVewerFocus ("BralalorDesktop"));
+						StartCoroutine (FocusWhenRunning ("BralalorDesktop"));
 						return 0;						
 					} catch (Exception e) {
 						UnityEngine.Debug.LogError (e.Message);	
@@ -211,7 +211,7 @@ public class Launcher : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Launch Vievewr request
+	/// Launch Viewer request
 	/// </summary>
 	public void LaunchPlayer(string worldID = null) {		
 
@@ -231,7 +231,7 @@ public class Launcher : MonoBehaviour {
 				proc.Start ();
 			}
 
-			StartCoroutine (BralalorVewerFocus ("BralalorViewer"));
+			StartCoroutine (FocusWhenRunning ("BralalorViewer"));
 		} catch (Exception e) {
 			UnityEngine.Debug.LogError (e.Message);
 		}
@@ -251,7 +251,7 @@ public class Launcher : MonoBehaviour {
 				proc.Start ();
 			}
 
-			StartCoroutine (BralalorVewerFocus ("BralalorDesktop"));
+			StartCoroutine (FocusWhenRunning ("BralalorDesktop"));
 		} catch (Exception e) {
 			UnityEngine.Debug.LogError (e.Message);
 		}
@@ -262,14 +262,14 @@ public class Launcher : MonoBehaviour {
 	/// Polls once per frame until a process with this name exists, then asks the window helper to
 	/// focus it; with no such process it never ends.
 	/// </summary>
-	IEnumerator BralalorVewerFocus(string procesName){
+	IEnumerator FocusWhenRunning(string processName){
 		
-		while (Process.GetProcessesByName(procesName).Length == 0) {			
+		while (Process.GetProcessesByName(processName).Length == 0) {			
 			yield return null;
 		}
 		
 		WindowHandler wh = new WindowHandler();
-		wh.BringProcessToTheFront(procesName);
+		wh.BringProcessToTheFront(processName);
 	}
 
 	/// <summary>

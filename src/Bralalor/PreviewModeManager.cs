@@ -32,13 +32,13 @@ namespace Bralalor {
 				}
 
 				// Runs even when the viewer was already running, to focus its window.
-				StartCoroutine (BralalorVewerFocus ());
+				StartCoroutine (FocusViewerWhenRunning ());
 			} catch (Exception e) {
 				UnityEngine.Debug.LogError (e.Message);
 			}
 		}
 
-		IEnumerator BralalorVewerFocus(){
+		IEnumerator FocusViewerWhenRunning(){
 			while (Process.GetProcessesByName("BralalorViewer").Length == 0) {						
 				yield return null;
 			}
