@@ -20,7 +20,7 @@ public class LoginPanel : CanvasInterface
 
     public override void Initialize ()
     {
-        Screen.SetResolution (365, 450, false);
+        Screen.SetResolution (ResolutionManager.LoginWidthWindow, ResolutionManager.LoginHeightWindow, false);
         // Download data from parse
         ObjectsParseManager.instance.FetchAllGameInfo ();
 
