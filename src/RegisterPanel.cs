@@ -5,20 +5,20 @@ using Dobro.Text.RegularExpressions;
 
 public class RegisterPanel : CanvasInterface
 {
-    public delegate void QuequedActions();
+    public delegate void QueuedActions();
 
     public InputField userText;
     public InputField passText;
     public InputField passVerifyText;
     public InputField emailText;
 
-    private QuequedActions quequedActions;
+    private QueuedActions queuedActions;
     public Text errorMessage;
 
     void Update()
     {
-        if (quequedActions != null) {
-            quequedActions ();
+        if (queuedActions != null) {
+            queuedActions ();
         }
     }
 
@@ -47,24 +47,24 @@ public class RegisterPanel : CanvasInterface
         string email = emailText.text;
 
         if (!pass.Equals (passVerify)) {
-            QuequedActions textChange = null;
+            QueuedActions textChange = null;
             textChange = () => {
                 errorMessage.text = "Passwords wont match";
-                quequedActions -= textChange;
+                queuedActions -= textChange;
             };
-            quequedActions += textChange;
+            queuedActions += textChange;
 
             UIManager.instance.HideUI ("LoaderPopUp");
             return;
         }
 
         if (!EmailValidation.IsEmail (email)) {
-            QuequedActions textChange = null;
+            QueuedActions textChange = null;
             textChange = () => {
                 errorMessage.text = "Please insert a valid email in the form email@example.com";
-                quequedActions -= textChange;
+                queuedActions -= textChange;
             };
-            quequedActions += textChange;
+            queuedActions += textChange;
 
             UIManager.instance.HideUI ("LoaderPopUp");
             return;
@@ -76,27 +76,27 @@ public class RegisterPanel : CanvasInterface
     public void SignUpSuccess ()
     {
         UIManager.instance.HideUI("LoaderPopUp");
-        QuequedActions textChange = null;
+        QueuedActions textChange = null;
         textChange = () => {
             PlayerPrefs.SetString ("RememberMe", bool.TrueString);
             PlayerPrefs.SetString ("UserText", userText.text.ToLower ());
             PlayerPrefs.SetString ("PassText", passText.text);
-            quequedActions -= textChange;
+            queuedActions -= textChange;
             Hide ();
             UIManager.instance.ChangeToUI<LoginPanel> ("LoginPopUp");
         };
-        quequedActions += textChange;
+        queuedActions += textChange;
     }
 
     public void SignUpFail (string message)
     {
         UIManager.instance.HideUI ("LoaderPopUp");
-        QuequedActions textChange = null;
+        QueuedActions textChange = null;
         textChange = () => {
             errorMessage.text = message;
-            quequedActions -= textChange;
+            queuedActions -= textChange;
         };
-        quequedActions += textChange;
+        queuedActions += textChange;
     }
 
 }

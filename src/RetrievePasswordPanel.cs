@@ -4,11 +4,11 @@ using UnityEngine.UI;
 
 public class RetrievePasswordPanel : CanvasInterface
 {
-    public delegate void QuequedActions();
+    public delegate void QueuedActions();
 
     public InputField emailField;
 
-    private QuequedActions quequedActions;
+    private QueuedActions queuedActions;
     public Text errorMessage;
 	
     void Start ()
@@ -18,8 +18,8 @@ public class RetrievePasswordPanel : CanvasInterface
 	
     void Update ()
     {
-        if (quequedActions != null) {
-            quequedActions ();
+        if (queuedActions != null) {
+            queuedActions ();
         }
     }
 
@@ -47,12 +47,12 @@ public class RetrievePasswordPanel : CanvasInterface
 
     public void RetrievePasswordFail (string message)
     {
-        QuequedActions textChange = null;
+        QueuedActions textChange = null;
         textChange = () => {
             errorMessage.text = message;
-            quequedActions -= textChange;
+            queuedActions -= textChange;
 
         };
-        quequedActions += textChange;
+        queuedActions += textChange;
     }
 }
