@@ -30,7 +30,7 @@ namespace Modules.FTPServices
 		public static DownloadManager instance;
 
 		private Download currentDownloadInProgress;
-		private static System.String currentDownloadJobKey = String.Empty;
+		private static string currentDownloadJobKey = String.Empty;
 
 		private static string regex = @"^(?<dir>[\-ld])(?<permission>[\-rwx]{9})\s+(?<filecode>\d+)\s+(?<owner>\w+)\s+(?<group>\w+)\s+(?<size>\d+)\s+(?<month>\w{3})\s+(?<day>\d{1,2})\s+(?<timeyear>[\d:]{4,5})\s+(?<filename>(.*))$";
 
@@ -60,10 +60,10 @@ namespace Modules.FTPServices
 			UnityEngine.Debug.Log("CLEANING OPEN REQUESTS");
 			foreach (DownloadJob job in downloadJobs.Values)
 			{
-				System.Object[] entries = job.GetAllEntries();
+				DownloadEntry[] entries = job.GetAllEntries();
 				for (int i = 0; i < entries.Length; i++)
 				{
-					( (DownloadEntry)entries[i] ).request.Abort();
+					entries[i].request.Abort();
 				}
 
 				DownloadEntry[] activeEntries = job.handshakedConnections.ToArray();
@@ -95,17 +95,17 @@ namespace Modules.FTPServices
 					}
 
 					Checksum currentChecksum = new Checksum();
-					string[] lineParseada = lines[i].Split(new string[] { "|-|" }, StringSplitOptions.RemoveEmptyEntries);
-					currentChecksum.path = lineParseada[0].Trim();;
-					if (!long.TryParse(lineParseada[1].Trim(), out currentChecksum.filesize))
+					string[] parsedLine = lines[i].Split(new string[] { "|-|" }, StringSplitOptions.RemoveEmptyEntries);
+					currentChecksum.path = parsedLine[0].Trim();
+					if (!long.TryParse(parsedLine[1].Trim(), out currentChecksum.filesize))
 					{
 						currentChecksum.filesize = -1;
 					}
-					currentChecksum.checksum = lineParseada[2].Trim();
+					currentChecksum.checksum = parsedLine[2].Trim();
 					UnityEngine.Debug.Log(testUrl + currentChecksum.path);
-					long tamañoDescarga = GetFileDetail( testUrl + currentChecksum.path );
+					long serverFileSize = GetFileDetail( testUrl + currentChecksum.path );
 
-					UnityEngine.Debug.Log(currentChecksum.filesize == tamañoDescarga ? currentChecksum.path + "SUCESS!" : currentChecksum.path + "WRONG");
+					UnityEngine.Debug.Log(currentChecksum.filesize == serverFileSize ? currentChecksum.path + "SUCESS!" : currentChecksum.path + "WRONG");
 				} 
 			} );
 		}
@@ -235,7 +235,7 @@ namespace Modules.FTPServices
 						if (!downloadJob.isBusy)
 						{
 							downloadJob.isBusy = true;
-							( (EventWaitHandle)downloadJob.GetDownloadEntryReady().state.Wait ).Set();
+							downloadJob.GetDownloadEntryReady().state.Wait.Set();
 						}
 					}
 				}
@@ -551,7 +551,7 @@ namespace Modules.FTPServices
 
 			if (!state.instant)
 			{
-				( (EventWaitHandle)state.Wait ).WaitOne();
+				state.Wait.WaitOne();
 			}
 
 			DownloadEntry downloadedRequest = state.DownloadEntry;
@@ -580,7 +580,7 @@ namespace Modules.FTPServices
 
 				response.Close();
 				responseStream.Close();
-				((WaitHandle)state.Wait).Close();
+				state.Wait.Close();
 				state.DataCallback( data );
 			}
 			catch (System.Exception e)
@@ -629,9 +629,7 @@ namespace Modules.FTPServices
 				}
 
 				amountRead += numBytesRead;
-				var percentComplete = 0f;
-				percentComplete = ( float )amountRead / ( float )contentLength;
-				downloadEntry.progress = percentComplete;
+				downloadEntry.progress = ( float )amountRead / contentLength;
 			}
 			while (amountRead < contentLength);
 

@@ -92,8 +92,8 @@ namespace Modules.FTPServices
 			// Returns 0 until GetDownloadEntryReady has set a current entry.
 			if (currentDownload == null)
 				return 0;
-			float total_downloads = (totalDownloads - (toDownload.Count + handshakedConnections.Count + 1)) / totalDownloads;
-			return (total_downloads + (currentDownload.progress / totalDownloads));
+			float finishedShare = (totalDownloads - (toDownload.Count + handshakedConnections.Count + 1)) / totalDownloads;
+			return (finishedShare + (currentDownload.progress / totalDownloads));
 		}
 
 		public DownloadEntry[] GetAllEntries()
