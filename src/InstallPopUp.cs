@@ -31,7 +31,7 @@ public class InstallPopUp : CanvasInterface
         {
             // The popup is hidden before the callback, so a callback that shows this popup again
             // is not hidden right after.
-            Modules.UISystem.UIManager.instance.HideUI(ui_id);
+            UIManager.instance.HideUI(ui_id);
             // Either callback may be null; the button then only closes the popup.
             if (acceptCallback != null)
             {
@@ -42,7 +42,7 @@ public class InstallPopUp : CanvasInterface
         cancelButton.onClick.RemoveAllListeners();
         cancelButton.onClick.AddListener(() =>
         {
-            Modules.UISystem.UIManager.instance.HideUI(ui_id);
+            UIManager.instance.HideUI(ui_id);
             if (cancelCallback != null)
             {
                 cancelCallback();

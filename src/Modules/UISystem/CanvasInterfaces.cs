@@ -8,19 +8,19 @@ public sealed class CanvasInterfaces
 {
     [SerializeField]
     public List<string> Keys = new List<string>();
-    [SerializeField] private List<Modules.UISystem.CanvasInterface> Values = new List<Modules.UISystem.CanvasInterface>();
+    [SerializeField] private List<CanvasInterface> Values = new List<CanvasInterface>();
 
     public bool ContainsKey(string key)
     {
         return Keys.Contains(key);
     }
 
-    public bool ContainsValue(Modules.UISystem.CanvasInterface value)
+    public bool ContainsValue(CanvasInterface value)
     {
         return Values.Contains(value);
     }
 
-    public Modules.UISystem.CanvasInterface GetValueByKey(string key)
+    public CanvasInterface GetValueByKey(string key)
     {
         if (Keys.Contains(key))
         {
@@ -37,7 +37,7 @@ public sealed class CanvasInterfaces
         return null;
     }
 
-    public void Add(string key, Modules.UISystem.CanvasInterface value)
+    public void Add(string key, CanvasInterface value)
     {
         if (!Keys.Contains(key))
         {
@@ -51,7 +51,7 @@ public sealed class CanvasInterfaces
         }
     }
 
-    public void SetValue(string key, Modules.UISystem.CanvasInterface value)
+    public void SetValue(string key, CanvasInterface value)
     {
         if (Keys.Contains(key))
         {

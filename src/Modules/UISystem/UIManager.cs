@@ -136,7 +136,7 @@ namespace Modules.UISystem
             // read without a null check.
             if (currentInterfaces[subCanvasInterface.layer].layer != allInterfaces.GetValueByKey(popUpName).layer)
             {
-                Debug.LogError("Changing differentLayers, use ShowSubInterface() instead");
+                Debug.LogError("Changing differentLayers, use ShowSubUI() instead");
                 return null;
             }
 
@@ -163,7 +163,7 @@ namespace Modules.UISystem
             if (currentInterfaces[canvasInterface.layer] != null &&
                 currentInterfaces[canvasInterface.layer].layer == allInterfaces.GetValueByKey(popUpName).layer)
             {
-                Debug.LogWarning("Showing different PopUps in a same layer, use ChangeToPopUp() instead");
+                Debug.LogWarning("Showing different PopUps in a same layer, use ChangeToUI() instead");
                 // Unlike the sub-interface version, this returns the swapped-in screen instead of
                 // null.
                 return ChangeToUI <T>(popUpName);
@@ -172,7 +172,7 @@ namespace Modules.UISystem
             if (currentInterfaces[canvasInterface.layer] != null &&
                 currentInterfaces[canvasInterface.layer].show)
             {
-                Debug.LogError("Showing PopUp on top on another in the same layer, use ChangeToPopUp() instead");
+                Debug.LogError("Showing PopUp on top on another in the same layer, use ChangeToUI() instead");
                 return null;
             }
 
@@ -217,7 +217,7 @@ namespace Modules.UISystem
             if (currentInterfaces[canvasInterface.layer].layer !=
                 allInterfaces.GetValueByKey(interfaceName).layer)
             {
-                Debug.LogError("Changing differentLayers, use ShowPopUp() instead");
+                Debug.LogError("Changing differentLayers, use ShowUI() instead");
                 return null;
             }
 
