@@ -9,8 +9,8 @@ using Modules.UISystem;
 
 public class MainPanel : CanvasInterface
 {
-    private const string CREATOR_APP_ID = "xZ0I2WgAGa";
-    private const string PLAYER_APP_ID = "Uq6EUb06yy";
+    private const string CREATOR_APP_ID = Launcher.editor_id;
+    private const string PLAYER_APP_ID = Launcher.player_id;
 
     [SerializeField] private GridLayoutGroup featuredMapsLayout;
     [SerializeField] private GridLayoutGroup videosLayout;
@@ -112,11 +112,11 @@ public class MainPanel : CanvasInterface
                         foreach (ObjectWorld world in worlds) {
                             VideosTabs tab = Instantiate (tabPrefab);
                             tab.transform.SetParent (featuredMapsLayout.transform, false);
-                            GameObject pli = new GameObject ("playimg");
-                            Image pimg = pli.AddComponent<Image> ();
-                            pimg.sprite = Resources.Load<Sprite> ("LauncherUI/PlayBTN");
-                            pimg.rectTransform.sizeDelta = new Vector2 (50, 50);
-                            pli.transform.SetParent (tab.transform, false);
+                            GameObject playIcon = new GameObject ("playimg");
+                            Image playImage = playIcon.AddComponent<Image> ();
+                            playImage.sprite = Resources.Load<Sprite> ("LauncherUI/PlayBTN");
+                            playImage.rectTransform.sizeDelta = new Vector2 (50, 50);
+                            playIcon.transform.SetParent (tab.transform, false);
                             StartCoroutine (InitFeaturedWorldsButtons (world, tab));
                         }
                     });
@@ -129,11 +129,11 @@ public class MainPanel : CanvasInterface
             {
                 VideosTabs tab = Instantiate (tabPrefab);
                 tab.transform.SetParent (videosLayout.transform, false);
-                GameObject cli = new GameObject ("cameraimg");
-                Image cimg = cli.AddComponent<Image> ();
-                cimg.sprite = Resources.Load<Sprite> ("LauncherUI/CameraBTN");
-                cimg.rectTransform.sizeDelta = new Vector2 (50, 50);
-                cli.transform.SetParent (tab.transform, false);
+                GameObject cameraIcon = new GameObject ("cameraimg");
+                Image cameraImage = cameraIcon.AddComponent<Image> ();
+                cameraImage.sprite = Resources.Load<Sprite> ("LauncherUI/CameraBTN");
+                cameraImage.rectTransform.sizeDelta = new Vector2 (50, 50);
+                cameraIcon.transform.SetParent (tab.transform, false);
 
                 InitVideo(tab, url.Value, url.Key);
             }
@@ -143,7 +143,7 @@ public class MainPanel : CanvasInterface
         ResolutionManager.SetResolution();
     }
 
-    IEnumerator InitFeaturedWorldsButtons (ObjectWorld world, VideosTabs ToSet)
+    IEnumerator InitFeaturedWorldsButtons (ObjectWorld world, VideosTabs tab)
     {
         string imageURL = world.screenshot.Url.AbsoluteUri;
         string worldName = world.name;
@@ -156,15 +156,15 @@ public class MainPanel : CanvasInterface
             yield break;
         }
 
-        ToSet.GetComponent<Button> ().onClick.AddListener (delegate
+        tab.GetComponent<Button> ().onClick.AddListener (delegate
             {
-                Launcher.Instance.LaunchPlay (world.ObjectId.ToString ());
+                Launcher.Instance.LaunchPlay (world.ObjectId);
             });
-        ToSet.GetComponent<Button> ().interactable = true;
-        Sprite spt = Sprite.Create (imageRequest.texture, new Rect (0, 0, imageRequest.texture.width, imageRequest.texture.height), new Vector2 (0.5f, 0.5f));
-        ToSet.SetMainImage (spt);
-        ToSet.SetTitle (worldName);
-        ToSet.ShowTitle ();
+        tab.GetComponent<Button> ().interactable = true;
+        Sprite sprite = Sprite.Create (imageRequest.texture, new Rect (0, 0, imageRequest.texture.width, imageRequest.texture.height), new Vector2 (0.5f, 0.5f));
+        tab.SetMainImage (sprite);
+        tab.SetTitle (worldName);
+        tab.ShowTitle ();
         imageRequest.Dispose ();
     }
 

@@ -31,8 +31,8 @@ public class VideosTabs : CanvasInterface , IPointerEnterHandler, IPointerExitHa
 		this.detail.text = detail;
 	}
 
-	public void SetMainImage(Sprite spt){
-		mainImage.sprite = spt;
+	public void SetMainImage(Sprite sprite){
+		mainImage.sprite = sprite;
 	}
 
 	public void ShowTitle(){
