@@ -50,26 +50,26 @@ public class BralalorUserManager : MonoBehaviour
         RegisterRequest.RegisterRequest(username, email, password);
     }
 
-    void onLoginSuccessful(BralalorUserRequest vur)
+    void onLoginSuccessful(BralalorUserRequest request)
     {
 
         if (OnLoginSuccessful != null)
             OnLoginSuccessful.Invoke(LoginRequest);
     }
 
-    void onRegisterSuccessful(BralalorUserRequest vur)
+    void onRegisterSuccessful(BralalorUserRequest request)
     {
         if (OnRegisterSuccessful != null)
             OnRegisterSuccessful.Invoke(RegisterRequest);
     }
 
-    void onLoginError(BralalorUserRequest vur)
+    void onLoginError(BralalorUserRequest request)
     {
         if (OnLoginError != null)
             OnLoginError.Invoke(LoginRequest);
     }
 
-    void onRegisterError(BralalorUserRequest vur)
+    void onRegisterError(BralalorUserRequest request)
     {
         if (OnRegisterError != null)
             OnRegisterError.Invoke(RegisterRequest);

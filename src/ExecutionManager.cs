@@ -13,18 +13,18 @@ public class ExecutionManager : UnityEngine.MonoBehaviour
 
 	public int RunExecutables(string exeName, string arguments = null)
 	{
-		string fileDownloadPath = string.Empty;
-		string[] exesPaths = System.IO.Directory.GetFiles(FileManagmentData.installPath, "*.exe", SearchOption.AllDirectories);
+		string exeFolder = string.Empty;
+		string[] exePaths = System.IO.Directory.GetFiles(FileManagmentData.installPath, "*.exe", SearchOption.AllDirectories);
 
-		foreach (string path in exesPaths)
+		foreach (string path in exePaths)
 		{
 			if (Path.GetFileName(path) == exeName + ".exe")
 			{
-				fileDownloadPath = path.Replace(path.Split('\\', '/')[path.Split('\\', '/').Length - 1], string.Empty);
+				exeFolder = path.Replace(path.Split('\\', '/')[path.Split('\\', '/').Length - 1], string.Empty);
 			}
 		}
 
-		ProcessStartInfo startInfo = new ProcessStartInfo(fileDownloadPath + exeName + ".exe");
+		ProcessStartInfo startInfo = new ProcessStartInfo(exeFolder + exeName + ".exe");
 		startInfo.UseShellExecute = true;
 		startInfo.Arguments = arguments;
 		startInfo.WindowStyle = ProcessWindowStyle.Normal;

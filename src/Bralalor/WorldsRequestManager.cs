@@ -22,7 +22,7 @@ namespace Bralalor
             yield return worldRequest;
 
             string imageURL = string.Empty;
-            string atmoURL = string.Empty; ;
+            string atmoURL = string.Empty;
             string atmoName = string.Empty;
 
             if (!string.IsNullOrEmpty(worldRequest.error))
